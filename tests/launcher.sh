@@ -32,11 +32,12 @@ for g in first second; do
 done
 
 for missing in MagicStandalone.swf runtime/flashplayer_11_sa.exe; do
+    g=no-${missing##*/}
     rm -rf "$XDG_CONFIG_HOME"
-    game "no-${missing##*/}" && rm "$t/no-${missing##*/}/$missing"
-    expect_error "no-${missing##*/}"
-    check "no ${missing##*/}: no trust file" [ ! -e "$cfg" ]
-    check "no ${missing##*/}: player not started" [ ! -s "$t/out" ]
+    game $g && rm "$t/$g/$missing"
+    expect_error $g
+    check "$g: no trust file" [ ! -e "$cfg" ]
+    check "$g: player not started" [ ! -s "$t/out" ]
 done
 
 game no-run-bit && chmod -x "$t/no-run-bit/runtime/flashplayer_11_sa.exe"
